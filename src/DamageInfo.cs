@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DamageInfo : MonoBehaviour
+{
+    public float damage;
+    public string objectName;
+}

@@ -1,0 +1,69 @@
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+
+public class PauseMenu : MonoBehaviour
+{
+    private PlayerInput playerInput;
+
+    private InputAction pause;
+
+    [SerializeField]
+    private GameObject pauseScreen;
+
+    private bool paused = false;
+
+    private void Awake()
+    {
+        playerInput = GetComponent<PlayerInput>();
+
+        pause = playerInput.actions["Pause"];
+    }
+
+    private void OnEnable()
+    {
+        pause.Enable();
+    }
+    private void OnDisable()
+    {
+        pause.Disable();
+    }
+
+    private void Start()
+    {
+        pause.performed += _ =>
+        {
+            if (GameOverManager.gameOver) return;
+            if (paused) Unpause();
+            else Pause();
+        };
+    }
+
+
+    public void Pause()
+    {
+        Time.timeScale = 0;
+        pauseScreen.SetActive(true);
+        paused = true;
+    }
+
+    public void Unpause()
+    {
+        Time.timeScale = 1;
+        pauseScreen.SetActive(false);
+        paused = false;
+    }
+
+    public void KillSelf()
+    {
+        Unpause();
+        GameOverManager.GameOver();
+    }
+
+    public void ToMainMenu()
+    {
+        if (FlipManager.flipped) FlipManager.Flip();
+        SceneManager.LoadScene("MainMenu");
+        Time.timeScale = 1.0f;
+    }
+}
