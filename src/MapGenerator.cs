@@ -54,6 +54,7 @@ public class MapGenerator : MonoBehaviour
 
         mapDisplay.DrawMesh(MeshGenerator.GenerateMesh(mapData, scale, tileAmount, wallHeight));
         PortalSpawner.SpawnPortals(mapData);
+        MeshGenerated?.Invoke(mapData, seed);
     }
 
     private MapData GenerateMapData()

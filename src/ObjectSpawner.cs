@@ -54,6 +54,7 @@ public class ObjectSpawner : MonoBehaviour
         SpawnBarrels();
         SpawnFallDoors();
         SpawnStationary();
+        SpawnStalactites();
 
 
 
@@ -76,7 +77,7 @@ public class ObjectSpawner : MonoBehaviour
             Vector3 RF = (Vector3.right + Vector3.forward).normalized;
             Vector3 origin = currNode.position + 2*Vector3.up;
             foreach(Vector3 direction in new Vector3[] {LB, Vector3.back, RB, Vector3.right, RF, Vector3.forward, LF, Vector3.left}){
-                if (Utils.CheckForCollision(origin, origin + range*direction, notWalkableMask, out Utils.CollisionInfo collisionInfo, drawDebugLine: false)) {
+                if (Utils.CheckForCollision(origin, origin + range*direction, notWalkableMask, out Utils.CollisionInfo collisionInfo, draw: false)) {
                     cannons.Add(collisionInfo);
                 }
             }

@@ -152,7 +152,7 @@ public class PlayerController : MonoBehaviour
     {
         if (flipped)
         {
-            transform.position = Utils.FlipPosition(transform.position, normalizePosition: false);
+            transform.position = Utils.FlipPosition(transform.position, inBackground: false);
             rb.velocity = new Vector3(rb.velocity.x, rb.velocity.y, 0);
             rb.constraints = Utils.GetFlippedConstraints();
         }

@@ -20,7 +20,7 @@ public class PlayerHit : MonoBehaviour {
                 return;
             }
             var damageInfo = other.GetComponent<DamageInfo>();
-            HitInfo hitInfo = new HitInfo(damageInfo.damage, damageInfo.name, AttackerType.Trap, Vector3.zero);
+            HitInfo hitInfo = new HitInfo(damageInfo.damage, damageInfo.objectName, AttackerType.Trap, Vector3.zero);
             GetHit(hitInfo);
             Destroy(other.gameObject);
         }

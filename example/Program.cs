@@ -1,0 +1,97 @@
+// The start: it does Unity's part as host. It loads a scene, runs the frame loop and takes typed input.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+public static class Program
+{
+    // dotnet run --project example [-- SCENE [SEED]]
+    public static void Main(string[] args)
+    {
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Host.Load(args.Length > 0 ? args[0] : "MainMenu", args.Length > 1 ? int.Parse(args[1]) : 0);
+        Console.WriteLine(Host.Status());
+        string line;
+        while (!Application.hasQuit && (line = Console.ReadLine()) != null && line.Trim() != "quit")
+        {
+            Host.Run(line);
+            Console.WriteLine(Host.Status());
+        }
+    }
+}
+
+public static class Host
+{
+    // The input actions that the game's code reads.
+    private static readonly string[] actions = { "Movement", "MousePosition", "Jump", "Levitate", "Attack", "Interact", "Drop", "Stats", "Pause", "Flip" };
+
+    // Loads a scene: the frame in which it is built, then its first frame. A seed other than 0 makes the run repeatable.
+    public static void Load(string scene, int seed)
+    {
+        Scenes.Register();
+        Scenes.seed = seed;
+        if (seed != 0) UnityEngine.Random.InitState(seed);
+        SceneManager.LoadScene(scene);
+        EngineLoop.Frame();
+        EngineLoop.Frame();
+    }
+
+    // One typed line: an input action (Movement and MousePosition with x y), release ACTION, click METHOD or wait N.
+    public static void Run(string line)
+    {
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return;
+        PlayerInput playerInput = Object.FindObjectOfType<PlayerInput>();
+        if (words[0] == "wait" && words.Length == 2 && int.TryParse(words[1], out int frames))
+        {
+            for (int i = 0; i < frames && !Application.hasQuit; i++) EngineLoop.Frame();
+            return;
+        }
+        if (words[0] == "click" && words.Length == 2) Click(words[1]);
+        else if (words[0] == "release" && words.Length == 2 && actions.Contains(words[1]) && playerInput != null) playerInput.actions[words[1]].Release();
+        else if (actions.Contains(words[0]) && playerInput != null && words.Length == 3)
+        {
+            playerInput.actions[words[0]].Press(new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
+        }
+        else if (actions.Contains(words[0]) && playerInput != null && words.Length == 1) playerInput.actions[words[0]].Press();
+        else
+        {
+            Console.WriteLine("Unknown here: " + line);
+            return;
+        }
+        EngineLoop.Frame();
+    }
+
+    // A button's handler on the menus (the game-over screen's first once the game is over), or the map generator's editor button.
+    private static void Click(string method)
+    {
+        MonoBehaviour[] handlers = GameOverManager.gameOver
+            ? new MonoBehaviour[] { Object.FindObjectOfType<GameOverManager>(), Object.FindObjectOfType<PauseMenu>() }
+            : new MonoBehaviour[] { Object.FindObjectOfType<PauseMenu>(), Object.FindObjectOfType<GameOverManager>() };
+        handlers = handlers.Concat(new MonoBehaviour[] { Object.FindObjectOfType<MenuManager>(), Object.FindObjectOfType<OptionsMenu>(), Object.FindObjectOfType<MapGenerator>() }).ToArray();
+        foreach (MonoBehaviour handler in handlers.Where(h => h != null))
+        {
+            MethodInfo handle = handler.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance, Type.EmptyTypes);
+            if (handle == null) continue;
+            handle.Invoke(handler, null);
+            return;
+        }
+        Console.WriteLine("No button here for " + method);
+    }
+
+    // Scene, player position and health, flipped, the HUD's texts and the panels shown.
+    public static string Status()
+    {
+        string status = "[" + SceneManager.GetActiveScene().name + "]";
+        PlayerHit player = Object.FindObjectOfType<PlayerHit>();
+        if (player != null) status += " player " + player.transform.position + " health " + player.health.ToString("0.#");
+        status += " flipped " + FlipManager.flipped;
+        if (Scenes.hp != null) status += " | HP " + Scenes.hp.value.ToString("0.00") + " Level " + Scenes.levelText.text + " Points " + Scenes.pointsText.text;
+        return status + " | panels: " + string.Join(", ", Scenes.panels.Where(p => p != null && p.activeInHierarchy).Select(p => p.name));
+    }
+}

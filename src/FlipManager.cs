@@ -1,0 +1,50 @@
+using System;
+using UnityEngine;
+using UnityEngine.InputSystem;
+
+public class FlipManager : MonoBehaviour
+{
+    public static bool flipped = false;
+    public static Action<bool> OnPerspectiveChanged;
+
+    private static FlipManager instance;
+
+    private PlayerInput playerInput;
+    private InputAction flip;
+
+    // The level's map object: its children are the wall mesh and the floor.
+    [SerializeField]
+    private Transform map;
+
+    private void Awake()
+    {
+        instance = this;
+        playerInput = GetComponent<PlayerInput>();
+        flip = playerInput.actions["Flip"];
+    }
+
+    private void OnEnable()
+    {
+        flip.Enable();
+    }
+
+    private void OnDisable()
+    {
+        flip.Disable();
+    }
+
+    private void Start()
+    {
+        flip.performed += _ =>
+        {
+            if (GetComponent<PlayerController>().CanFlip()) Flip();
+        };
+    }
+
+    public static void Flip()
+    {
+        flipped = !flipped;
+        instance.map.rotation = flipped ? Quaternion.Euler(-90, 0, 0) : Quaternion.identity;
+        OnPerspectiveChanged?.Invoke(flipped);
+    }
+}
