@@ -30,7 +30,7 @@ public static class Host
     // The input actions that the game's code reads.
     private static readonly string[] actions = { "Movement", "MousePosition", "Jump", "Levitate", "Attack", "Interact", "Drop", "Stats", "Pause", "Flip" };
 
-    // Loads a scene: the frame in which it is built, then its first frame. A seed other than 0 makes the run repeatable.
+    // Loads a scene: the frame at whose end it is built and started, then its first frame. A seed other than 0 makes the run repeatable.
     public static void Load(string scene, int seed)
     {
         Scenes.Register();

@@ -38,6 +38,7 @@ namespace UnityEngine
             ResumeAll(c => c.wait is WaitForEndOfFrame);
             DestroyPending();
             SceneManager.LoadPending();
+            RunStarts();
         }
 
         internal static IEnumerable<GameObject> ActiveObjects() => objects.Where(o => !o.destroyed && o.activeInHierarchy).ToList();
