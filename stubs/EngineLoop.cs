@@ -30,8 +30,7 @@ namespace UnityEngine
                 ResumeAll(c => c.wait is WaitForFixedUpdate && c.fixedStep < fixedStep);
             }
             RunStarts();
-            Time.deltaTime = Time.fixedDeltaTime * Time.timeScale;
-            Time.time += Time.deltaTime;
+            Time.time += Time.fixedDeltaTime * Time.timeScale;
             Broadcast("Update");
             ResumeAll(c => c.frame < Time.frameCount && (c.wait == null || c.wait is WaitForSeconds && Time.time >= c.until));
             RunStarts();
@@ -205,7 +204,6 @@ namespace UnityEngine
     {
         public static float timeScale = 1;
         public static float time;
-        public static float deltaTime;
         public static float fixedDeltaTime = 0.02f;
         public static int frameCount;
     }

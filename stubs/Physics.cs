@@ -202,7 +202,7 @@ namespace UnityEngine
     {
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         private const int DefaultRaycastLayers = ~(1 << 2);
-        internal static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
+        internal static readonly List<(Collider, Collider)> contacts = new List<(Collider, Collider)>();
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
@@ -284,7 +284,8 @@ namespace UnityEngine
         private static void UpdateTriggers(List<Rigidbody> bodies, Dictionary<Rigidbody, Ray> moves)
         {
             List<Collider> colliders = Colliders().ToList();
-            HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+            List<(Collider, Collider)> touching = new List<(Collider, Collider)>();
+            HashSet<(Collider, Collider)> pairs = new HashSet<(Collider, Collider)>();
             foreach (Rigidbody body in bodies)
             {
                 Ray move = moves[body];
@@ -294,24 +295,25 @@ namespace UnityEngine
                     (Vector3 min, Vector3 max) = box.Bounds();
                     foreach (Collider other in colliders)
                     {
-                        if (other.gameObject == body.gameObject || !box.isTrigger && !other.isTrigger) continue;
+                        if (other.gameObject == body.gameObject || !box.isTrigger && !other.isTrigger || pairs.Contains((other, box))) continue;
                         bool touches = other is BoxCollider otherBox ? Overlap(min, max, otherBox.Bounds())
                             : moveLength > 0 && other.Raycast(move, moveLength, out _);
-                        if (touches) touching.Add(box.GetHashCode() < other.GetHashCode() ? (box, other) : (other, box));
+                        if (touches && pairs.Add((box, other))) touching.Add((box, other));
                     }
                 }
             }
+            // In the order the objects were made, so that a run repeats.
+            HashSet<(Collider, Collider)> before = new HashSet<(Collider, Collider)>(contacts);
             foreach ((Collider a, Collider b) in touching)
             {
-                string message = contacts.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter";
-                SendTrigger(a, b, message);
+                SendTrigger(a, b, before.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter");
             }
-            foreach ((Collider a, Collider b) in contacts.Where(pair => !touching.Contains(pair)).ToList())
+            foreach ((Collider a, Collider b) in contacts.Where(pair => !pairs.Contains(pair)).ToList())
             {
                 if (a != null && b != null && a.enabled && b.enabled) SendTrigger(a, b, "OnTriggerExit");
             }
             contacts.Clear();
-            contacts.UnionWith(touching);
+            contacts.AddRange(touching);
         }
 
         private static void SendTrigger(Collider a, Collider b, string message)
