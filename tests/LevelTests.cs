@@ -10,12 +10,31 @@ public class LevelTests
     [Fact]
     public void TheLevelStartsWithACaveItsPortalsAndThePlayerOnTheEntry()
     {
+        (MapData map, int seed) generated = default;
+        System.Action<MapData, int> keep = (map, seed) => generated = (map, seed);
+        MapGenerator.MeshGenerated += keep;
         Play.Load("Level");
+        MapGenerator.MeshGenerated -= keep;
 
         Assert.NotEmpty(WallMesh().triangles);
         Assert.Equal("EntryPortal", PortalSpawner.entryPortal.portalObject.tag);
         Assert.Equal("LeavePortal", PortalSpawner.exitPortal.portalObject.tag);
         Assert.True(Vector3.Distance(PortalSpawner.entryPortal.position, PortalSpawner.exitPortal.position) > 20);
+
+        // The portals stand on room tiles, the exit on the one farthest from the entry.
+        Assert.Equal(2, generated.seed);
+        int[,] tiles = generated.map.heightMap;
+        Vector2Int Tile(Vector3 position) => new Vector2Int((int)position.x + 25, (int)position.z + 25);
+        Vector2Int entry = Tile(PortalSpawner.entryPortal.position), exit = Tile(PortalSpawner.exitPortal.position);
+        Assert.Equal((0, 0), (tiles[entry.x, entry.y], tiles[exit.x, exit.y]));
+        float Distance(int x, int y, Vector2Int tile) => (x - tile.x) * (x - tile.x) + (y - tile.y) * (y - tile.y);
+        for (int x = 0; x < 50; x++)
+        {
+            for (int y = 0; y < 50; y++)
+            {
+                Assert.True(tiles[x, y] == 1 || Distance(x, y, entry) <= Distance(exit.x, exit.y, entry));
+            }
+        }
         Assert.Equal(PortalSpawner.entryPortal.position, Play.Player.transform.position);
         Assert.Equal("1", Scenes.levelText.text);
 
@@ -152,12 +171,13 @@ public class LevelTests
         Play.Type("Flip");
         Mesh firstMesh = WallMesh();
         Transform firstBarrel = Play.Spawned("Barrel")[0];
+        GameObject firstExit = PortalSpawner.exitPortal.portalObject;
         Play.Teleport(PortalSpawner.exitPortal.position);
         Play.Type("wait 2");
         Assert.Equal(2, LevelManager.levelNumber);
         Assert.Equal("2", Scenes.levelText.text);
         Assert.NotSame(firstMesh, WallMesh());
-        Assert.True(firstBarrel == null);
+        Assert.True(firstBarrel == null && firstExit == null);
         Assert.NotEmpty(Play.Spawned("Barrel"));
         Assert.True(Vector3.Distance(PortalSpawner.entryPortal.position, Play.Player.transform.position) < 0.2f);
         Assert.True(Play.Find<Grid>().NodeFromPosition(PortalSpawner.entryPortal.position).walkable);
@@ -223,7 +243,12 @@ public class LevelTests
         GameObject fast = Object.Instantiate(cannonBall);
         fast.transform.position = player.transform.position + Vector3.up;
         fast.GetComponent<Rigidbody>().velocity = new Vector3(5, 0, 0);
+        System.IO.TextWriter console = System.Console.Out;
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
         Play.Type("wait 2");
+        System.Console.SetOut(console);
+        Assert.Contains("From: Cannon ball.", log.ToString());
         Assert.True(player.health < 100);
         Assert.True(fast == null);
 
