@@ -33,7 +33,6 @@ namespace UnityEngine
             Time.time += Time.fixedDeltaTime * Time.timeScale;
             Broadcast("Update");
             ResumeAll(c => c.frame < Time.frameCount && (c.wait == null || c.wait is WaitForSeconds && Time.time >= c.until));
-            RunStarts();
             ResumeAll(c => c.wait is WaitForEndOfFrame);
             DestroyPending();
             SceneManager.LoadPending();

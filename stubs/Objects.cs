@@ -25,7 +25,7 @@ namespace UnityEngine
         public static void Destroy(Object obj) => EngineLoop.Destroy(obj);
 
         public static T FindObjectOfType<T>() where T : Object =>
-            EngineLoop.ActiveObjects().SelectMany(o => o.components).OfType<T>().FirstOrDefault(c => c != null);
+            EngineLoop.ActiveObjects().SelectMany(o => o.components).OfType<T>().FirstOrDefault();
 
         public static GameObject Instantiate(GameObject original, Transform parent = null, bool instantiateInWorldSpace = false)
         {
@@ -123,7 +123,7 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) => this.tag == tag;
 
-        public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
+        public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
         public T AddComponent<T>() where T : Component, new()
         {

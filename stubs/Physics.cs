@@ -318,8 +318,8 @@ namespace UnityEngine
 
         private static void SendTrigger(Collider a, Collider b, string message)
         {
-            if (a != null && b != null) EngineLoop.SendToObject(a.gameObject, message, b);
-            if (a != null && b != null) EngineLoop.SendToObject(b.gameObject, message, a);
+            EngineLoop.SendToObject(a.gameObject, message, b);
+            EngineLoop.SendToObject(b.gameObject, message, a);
         }
 
         private static bool Overlap(Vector3 min, Vector3 max, (Vector3 min, Vector3 max) other)
