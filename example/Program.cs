@@ -1,8 +1,8 @@
 // The start: it does Unity's part as host. It loads a scene, runs the frame loop and takes typed input.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
@@ -35,10 +35,17 @@ public static class Host
     {
         Scenes.Register();
         Scenes.seed = seed;
-        if (seed != 0) UnityEngine.Random.InitState(seed);
+        Scenes.seeding = seed != 0;
         SceneManager.LoadScene(scene);
+        Frame();
+    }
+
+    // A frame; when it loads another scene, that scene's first frame too, so that the status shows the scene started.
+    private static void Frame()
+    {
+        int loads = Scenes.loads;
         EngineLoop.Frame();
-        EngineLoop.Frame();
+        if (Scenes.loads != loads) EngineLoop.Frame();
     }
 
     // One typed line: an input action (Movement and MousePosition with x y), release ACTION, click METHOD or wait N.
@@ -49,10 +56,13 @@ public static class Host
         PlayerInput playerInput = Object.FindObjectOfType<PlayerInput>();
         if (words[0] == "wait" && words.Length == 2 && int.TryParse(words[1], out int frames))
         {
-            for (int i = 0; i < frames && !Application.hasQuit; i++) EngineLoop.Frame();
+            for (int i = 0; i < frames && !Application.hasQuit; i++) Frame();
             return;
         }
-        if (words[0] == "click" && words.Length == 2) Click(words[1]);
+        if (words[0] == "click" && words.Length == 2)
+        {
+            if (!Click(words[1])) return;
+        }
         else if (words[0] == "release" && words.Length == 2 && actions.Contains(words[1]) && playerInput != null) playerInput.actions[words[1]].Release();
         else if (actions.Contains(words[0]) && playerInput != null && words.Length == 3)
         {
@@ -64,25 +74,35 @@ public static class Host
             Console.WriteLine("Unknown here: " + line);
             return;
         }
-        EngineLoop.Frame();
+        Frame();
     }
 
-    // A button's handler on the menus (the game-over screen's first once the game is over), or the map generator's editor button.
-    private static void Click(string method)
+    // The menus' buttons: the panel that holds them, its handler and their methods.
+    private static readonly (string panel, Func<MonoBehaviour> handler, string[] methods)[] buttons =
     {
-        MonoBehaviour[] handlers = GameOverManager.gameOver
-            ? new MonoBehaviour[] { Object.FindObjectOfType<GameOverManager>(), Object.FindObjectOfType<PauseMenu>() }
-            : new MonoBehaviour[] { Object.FindObjectOfType<PauseMenu>(), Object.FindObjectOfType<GameOverManager>() };
-        handlers = handlers.Concat(new MonoBehaviour[] { Object.FindObjectOfType<MenuManager>(), Object.FindObjectOfType<OptionsMenu>(), Object.FindObjectOfType<MapGenerator>() }).ToArray();
-        foreach (MonoBehaviour handler in handlers.Where(h => h != null))
+        ("MainPanel", Object.FindObjectOfType<MenuManager>, new[] { "ChangeToLobby", "GoToSettings", "QuitGame" }),
+        ("SettingsPanel", Object.FindObjectOfType<MenuManager>, new[] { "GoToMenu" }),
+        ("OptionsPanel", Object.FindObjectOfType<OptionsMenu>, new[] { "GoToControls" }),
+        ("ControlsPanel", Object.FindObjectOfType<OptionsMenu>, new[] { "GoToOptions" }),
+        ("PauseScreen", Object.FindObjectOfType<PauseMenu>, new[] { "Unpause", "KillSelf", "ToMainMenu" }),
+        ("GameOverScreen", Object.FindObjectOfType<GameOverManager>, new[] { "ToCamp", "ToMainMenu", "QuitGame" }),
+    };
+
+    // Presses a button of a panel that is shown, or the map generator's editor button; false when there is none.
+    private static bool Click(string method)
+    {
+        MonoBehaviour handler = method == "DrawInEditor" ? Object.FindObjectOfType<MapGenerator>()
+            : buttons.Where(button => button.methods.Contains(method) && Shown().Any(panel => panel.name == button.panel)).Select(button => button.handler()).FirstOrDefault();
+        if (handler == null)
         {
-            MethodInfo handle = handler.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance, Type.EmptyTypes);
-            if (handle == null) continue;
-            handle.Invoke(handler, null);
-            return;
+            Console.WriteLine("No button here for " + method);
+            return false;
         }
-        Console.WriteLine("No button here for " + method);
+        handler.GetType().GetMethod(method, Type.EmptyTypes).Invoke(handler, null);
+        return true;
     }
+
+    private static IEnumerable<GameObject> Shown() => Scenes.panels.Where(panel => panel != null && panel.activeInHierarchy);
 
     // Scene, player position and health, flipped, the HUD's texts and the panels shown.
     public static string Status()
@@ -92,6 +112,6 @@ public static class Host
         if (player != null) status += " player " + player.transform.position + " health " + player.health.ToString("0.#");
         status += " flipped " + FlipManager.flipped;
         if (Scenes.hp != null) status += " | HP " + Scenes.hp.value.ToString("0.00") + " Level " + Scenes.levelText.text + " Points " + Scenes.pointsText.text;
-        return status + " | panels: " + string.Join(", ", Scenes.panels.Where(p => p != null && p.activeInHierarchy).Select(p => p.name));
+        return status + " | panels: " + string.Join(", ", Shown().Select(panel => panel.name));
     }
 }

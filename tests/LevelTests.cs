@@ -225,6 +225,12 @@ public class LevelTests
         Play.Type("Attack");
         Assert.Equal(0, Play.Shots(3));
         Assert.Equal(1, Play.Shots(40));
+
+        // In the side view the camera has turned with the map: a shot right of the player flies right, within his plane.
+        Play.Type("Flip", "wait 30", "Attack");
+        Assert.True(FlipManager.flipped);
+        Vector3 velocity = Play.Projectiles().Last().GetComponent<Rigidbody>().velocity;
+        Assert.True(velocity.x > 0 && velocity.z == 0);
     }
 
     [Fact]

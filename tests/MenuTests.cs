@@ -26,6 +26,8 @@ public class MenuTests
 
         Play.Type("click ChangeToLobby");
         Assert.Equal("Tavern", Scene);
+        // The new scene's first frame has run: the HUD shows the player's health.
+        Assert.Equal(1, Scenes.hp.value);
     }
 
     [Fact]
@@ -118,7 +120,10 @@ public class MenuTests
         Assert.Equal(1, Time.timeScale);
 
         Play.Load("Level");
-        Play.Type("Pause", "click KillSelf", "click ToMainMenu");
+        // The pause menu's buttons are hidden under the game-over screen.
+        Play.Type("Pause", "click KillSelf", "click Unpause");
+        Assert.Equal(0, Time.timeScale);
+        Play.Type("click ToMainMenu");
         Assert.Equal("MainMenu", Scene);
         Assert.False(GameOverManager.gameOver);
 
