@@ -102,7 +102,8 @@ public static class Host
         return true;
     }
 
-    private static IEnumerable<GameObject> Shown() => Scenes.panels.Where(panel => panel != null && panel.activeInHierarchy);
+    // The panels shown now.
+    public static IEnumerable<GameObject> Shown() => Scenes.panels.Where(panel => panel != null && panel.activeInHierarchy);
 
     // Scene, player position and health, flipped, the HUD's texts and the panels shown.
     public static string Status()
