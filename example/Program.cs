@@ -36,6 +36,7 @@ public static class Host
         Scenes.Register();
         Scenes.seed = seed;
         Scenes.seeding = seed != 0;
+        Scenes.inputActions = new InputActionAsset();
         SceneManager.LoadScene(scene);
         Frame();
     }
@@ -64,9 +65,10 @@ public static class Host
             if (!Click(words[1])) return;
         }
         else if (words[0] == "release" && words.Length == 2 && actions.Contains(words[1]) && playerInput != null) playerInput.actions[words[1]].Release();
-        else if (actions.Contains(words[0]) && playerInput != null && words.Length == 3)
+        else if (actions.Contains(words[0]) && playerInput != null && words.Length == 3
+            && float.TryParse(words[1], CultureInfo.InvariantCulture, out float x) && float.TryParse(words[2], CultureInfo.InvariantCulture, out float y))
         {
-            playerInput.actions[words[0]].Press(new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
+            playerInput.actions[words[0]].Press(new Vector2(x, y));
         }
         else if (actions.Contains(words[0]) && playerInput != null && words.Length == 1) playerInput.actions[words[0]].Press();
         else

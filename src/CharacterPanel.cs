@@ -7,6 +7,7 @@ public class CharacterPanel : MonoBehaviour
     private PlayerInput playerInput;
 
     private InputAction openCharacterPanel;
+    private System.Action<InputAction.CallbackContext> onOpenCharacterPanel;
 
     [SerializeField]
     private GameObject characterPanel;
@@ -34,12 +35,18 @@ public class CharacterPanel : MonoBehaviour
 
     private void Start()
     {
-        openCharacterPanel.performed += _ =>
+        onOpenCharacterPanel = _ =>
         {
             characterPanel.SetActive(!characterPanel.activeSelf);
             UpdateCharacterPanel();
             GetComponent<WeaponPanel>().RefreshWeaponPanel();
         };
+        openCharacterPanel.performed += onOpenCharacterPanel;
+    }
+
+    private void OnDestroy()
+    {
+        openCharacterPanel.performed -= onOpenCharacterPanel;
     }
 
     private void UpdateCharacterPanel()

@@ -11,6 +11,7 @@ public class FlipManager : MonoBehaviour
 
     private PlayerInput playerInput;
     private InputAction flip;
+    private Action<InputAction.CallbackContext> onFlip;
 
     // The level's map object: its children are the wall mesh and the floor.
     [SerializeField]
@@ -35,10 +36,16 @@ public class FlipManager : MonoBehaviour
 
     private void Start()
     {
-        flip.performed += _ =>
+        onFlip = _ =>
         {
             if (GetComponent<PlayerController>().CanFlip()) Flip();
         };
+        flip.performed += onFlip;
+    }
+
+    private void OnDestroy()
+    {
+        flip.performed -= onFlip;
     }
 
     public static void Flip()

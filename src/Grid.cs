@@ -58,8 +58,8 @@ public class Grid : MonoBehaviour
         {
             for (int y = 0; y < grid.GetLength(1); y++)
             {
-                grid[x, y].walkable = !Utils.CheckForCollision(grid[x, y].position + Vector3.up * 10, grid[x, y].position, notWalkableMask);
-                grid[x, y].walkableFlipped = !Utils.CheckForCollision(grid[x, y].position + Vector3.up * 10, grid[x, y].position, notWalkableFlippedMask);
+                grid[x, y].walkable = !Utils.CheckForCollision(grid[x, y].position + Vector3.up * 10, grid[x, y].position + Vector3.down * 10, notWalkableMask);
+                grid[x, y].walkableFlipped = !Utils.CheckForCollision(grid[x, y].position + Vector3.up * 10, grid[x, y].position + Vector3.down * 10, notWalkableFlippedMask);
             }
         }
     }

@@ -292,9 +292,9 @@ public static class HeightMapGenerator
 
         foreach (Tile tile in line)
         {
-            for (int currentPositionX = tile.x - 2; currentPositionX <= tile.x + 2; currentPositionX++)
+            for (int currentPositionX = Mathf.Max(tile.x - 2, 0); currentPositionX <= Mathf.Min(tile.x + 2, width - 1); currentPositionX++)
             {
-                for (int currentPositionY = tile.y - 2; currentPositionY <= tile.y + 2; currentPositionY++)
+                for (int currentPositionY = Mathf.Max(tile.y - 2, 0); currentPositionY <= Mathf.Min(tile.y + 2, height - 1); currentPositionY++)
                 {
                     map[currentPositionX, currentPositionY] = (int)TileType.RoomTile;
                 }

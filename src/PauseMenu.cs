@@ -7,6 +7,7 @@ public class PauseMenu : MonoBehaviour
     private PlayerInput playerInput;
 
     private InputAction pause;
+    private System.Action<InputAction.CallbackContext> onPause;
 
     [SerializeField]
     private GameObject pauseScreen;
@@ -31,12 +32,18 @@ public class PauseMenu : MonoBehaviour
 
     private void Start()
     {
-        pause.performed += _ =>
+        onPause = _ =>
         {
             if (GameOverManager.gameOver) return;
             if (paused) Unpause();
             else Pause();
         };
+        pause.performed += onPause;
+    }
+
+    private void OnDestroy()
+    {
+        pause.performed -= onPause;
     }
 
 

@@ -7,6 +7,7 @@ public class PlayerAttack : MonoBehaviour
     private bool canAttack = true;
     private PlayerInput playerInput;
     private InputAction attack;
+    private System.Action<InputAction.CallbackContext> onAttack;
     [SerializeField] private GameObject projectilePrefab;
     [SerializeField] private PrimaryStats primaryItem;
     [SerializeField] private Transform projectileSpawner;
@@ -34,10 +35,16 @@ public class PlayerAttack : MonoBehaviour
     private void Start()
     {
         maxBufferSize = (int)Mathf.Min(1 + primaryItem.attackSpeed / 2, 5);
-        attack.performed += _ =>
+        onAttack = _ =>
         {
             if (CanAttack()) { Attack(); GetComponent<Animator>().SetTrigger("Attack"); };
         };
+        attack.performed += onAttack;
+    }
+
+    private void OnDestroy()
+    {
+        attack.performed -= onAttack;
     }
 
 

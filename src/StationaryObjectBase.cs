@@ -16,13 +16,13 @@ public class StationaryObjectBase : ObjectBase
         if (flipped) {
             transform.SetPositionAndRotation(
                 Utils.FlipPosition(transform.position, !inForground),
-                Quaternion.Euler(-90, transform.rotation.y, 0)
+                Quaternion.Euler(-90, transform.eulerAngles.y, 0)
              );
         }
         else {
             transform.SetPositionAndRotation(
                 Utils.NormalizePosition(transform.position, -5f),
-                Quaternion.Euler(0, transform.rotation.y, 0)
+                Quaternion.Euler(0, transform.eulerAngles.y, 0)
             );
         }
     }

@@ -165,7 +165,7 @@ namespace UnityEngine
             else if (obj is Component component)
             {
                 if (component is MonoBehaviour behaviour && behaviour.awoken && behaviour.enabled && component.gameObject.activeInHierarchy) Send(behaviour, "OnDisable");
-                component.destroyed = true;
+                MarkDestroyed(component);
                 component.gameObject.components.Remove(component);
             }
             else obj.destroyed = true;
@@ -175,8 +175,15 @@ namespace UnityEngine
         {
             gameObject.destroyed = true;
             objects.Remove(gameObject);
-            foreach (Component component in gameObject.components) component.destroyed = true;
+            foreach (Component component in gameObject.components) MarkDestroyed(component);
             for (int i = 0; i < gameObject.transform.childCount; i++) MarkDestroyed(gameObject.transform.GetChild(i).gameObject);
+        }
+
+        // A behaviour that has woken gets OnDestroy.
+        private static void MarkDestroyed(Component component)
+        {
+            if (component is MonoBehaviour behaviour && behaviour.awoken) Send(behaviour, "OnDestroy");
+            component.destroyed = true;
         }
 
         internal static void Clear()

@@ -182,6 +182,7 @@ namespace UnityEngine
         public static float Min(float a, float b) => MathF.Min(a, b);
         public static int Min(int a, int b) => Math.Min(a, b);
         public static float Max(float a, float b) => MathF.Max(a, b);
+        public static int Max(int a, int b) => Math.Max(a, b);
         public static float Clamp01(float value) => Math.Clamp(value, 0f, 1f);
         public static int RoundToInt(float f) => (int)MathF.Round(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);

@@ -22,6 +22,12 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         private static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
 
+        // As in Unity, a destroyed object that is still used throws.
+        internal void CheckAlive()
+        {
+            if (destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+        }
+
         public static void Destroy(Object obj) => EngineLoop.Destroy(obj);
 
         public static T FindObjectOfType<T>() where T : Object =>
@@ -114,6 +120,7 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            CheckAlive();
             bool wasActive = activeInHierarchy;
             active = value;
             EngineLoop.ActivationChanged(this, wasActive, activeInHierarchy);
@@ -143,7 +150,16 @@ namespace UnityEngine
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
-        public T GetComponent<T>() => gameObject.GetComponent<T>();
+        public T GetComponent<T>()
+        {
+            CheckAlive();
+            return gameObject.GetComponent<T>();
+        }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class Behaviour : Component

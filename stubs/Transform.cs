@@ -31,6 +31,21 @@ namespace UnityEngine
         }
 
         public Vector3 forward => rotation * Vector3.forward;
+
+        // The angles in degrees (0 to 360) that Quaternion.Euler turns back into the rotation; with x at 90 or 270 the whole turn about y is in y.
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                Vector3 right = rotation * Vector3.right, up = rotation * Vector3.up;
+                bool locked = Mathf.Abs(forward.y) > 0.999999f;
+                return new Vector3(Degrees(Mathf.Atan2(-forward.y, Mathf.Sqrt(forward.x * forward.x + forward.z * forward.z))),
+                    Degrees(locked ? Mathf.Atan2(-right.z, right.x) : Mathf.Atan2(forward.x, forward.z)), locked ? 0 : Degrees(Mathf.Atan2(right.y, up.y)));
+            }
+        }
+
+        private static float Degrees(float radians) => (radians * Mathf.Rad2Deg + 360) % 360;
+
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform Find(string name) => children.Find(child => child.name == name);

@@ -63,6 +63,12 @@ public class LevelTests
         Play.Type("click DrawInEditor");
         Assert.NotSame(before, WallMesh());
         Assert.Same(WallMesh(), generator.transform.Find("Mesh").GetComponent<MeshFilter>().sharedMesh);
+
+        // Without a border, a room by the map's edge is joined to the others within the map.
+        Play.Set(generator, "borderSize", 0);
+        Play.Set(generator, "seed", 122);
+        Play.Type("click DrawInEditor");
+        Assert.NotEmpty(WallMesh().triangles);
     }
 
     [Fact]
@@ -110,6 +116,9 @@ public class LevelTests
     {
         Play.Load("Level");
         Vector3 start = Play.Player.transform.position;
+        // A line whose numbers don't read presses nothing.
+        Assert.Contains("Unknown here", Play.Log("Movement 1 x", "wait 5"));
+        Assert.Equal(start, Play.Player.transform.position);
 
         Play.Type("MousePosition 1900 540", "Movement 1 0", "wait 20");
         Transform player = Play.Player.transform;
@@ -136,6 +145,8 @@ public class LevelTests
         Play.WalkOffPortal();
         Transform barrel = Play.Spawned("Barrel")[0];
         Vector3 barrelBefore = barrel.position;
+        Transform crystal = Play.Spawned("Crystal")[0];
+        Vector3 crystalFacing = crystal.forward;
         Play.Type("Flip");
         Assert.True(FlipManager.flipped);
         Transform player = Play.Player.transform;
@@ -156,6 +167,8 @@ public class LevelTests
         Assert.False(FlipManager.flipped);
         Assert.Equal(-5, player.position.y);
         Assert.Equal(barrelBefore, barrel.position);
+        // A stationary object turns back to the way it faced.
+        Assert.True(Vector3.Distance(crystalFacing, crystal.forward) < 1e-3f);
         Assert.Equal(Vector3.forward, Play.Find<MapGenerator>().transform.forward);
     }
 
@@ -249,12 +262,7 @@ public class LevelTests
         GameObject fast = Object.Instantiate(cannonBall);
         fast.transform.position = player.transform.position + Vector3.up;
         fast.GetComponent<Rigidbody>().velocity = new Vector3(5, 0, 0);
-        System.IO.TextWriter console = System.Console.Out;
-        System.IO.StringWriter log = new System.IO.StringWriter();
-        System.Console.SetOut(log);
-        Play.Type("wait 2");
-        System.Console.SetOut(console);
-        Assert.Contains("From: Cannon ball.", log.ToString());
+        Assert.Contains("From: Cannon ball.", Play.Log("wait 2"));
         Assert.True(player.health < 100);
         Assert.True(fast == null);
 

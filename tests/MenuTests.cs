@@ -104,9 +104,15 @@ public class MenuTests
         Assert.False(Play.Shown("PauseScreen"));
 
         Play.Load("Level");
-        Play.Type("Pause", "click ToMainMenu");
+        Play.OpenBarrel();
+        Play.Type("wait 30", "Pause", "click ToMainMenu");
         Assert.Equal("MainMenu", Scene);
         Assert.Equal(1, Time.timeScale);
+
+        // The keys reach the next scene's player alone, not the components of the scene left.
+        Play.Type("click ChangeToLobby");
+        Assert.DoesNotContain("Exception", Play.Log("Pause", "Stats", "Attack", "Flip"));
+        Assert.True(Play.Shown("PauseScreen") && Play.Shown("CharacterPanel"));
     }
 
     [Fact]
