@@ -37,7 +37,8 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 right = rotation * Vector3.right, up = rotation * Vector3.up;
+                Quaternion turn = rotation;
+                Vector3 forward = turn * Vector3.forward, right = turn * Vector3.right, up = turn * Vector3.up;
                 bool locked = Mathf.Abs(forward.y) > 0.999999f;
                 return new Vector3(Degrees(Mathf.Atan2(-forward.y, Mathf.Sqrt(forward.x * forward.x + forward.z * forward.z))),
                     Degrees(locked ? Mathf.Atan2(-right.z, right.x) : Mathf.Atan2(forward.x, forward.z)), locked ? 0 : Degrees(Mathf.Atan2(right.y, up.y)));
