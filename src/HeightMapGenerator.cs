@@ -77,8 +77,8 @@ public static class HeightMapGenerator
 
                 if (!outOfBounds)
                 {
-                    bool isNegiborNotSelf = (currentPositionX != positionX || currentPositionY != positionY);
-                    if (isNegiborNotSelf) { numberWallTiles += map[currentPositionX, currentPositionY]; }
+                    bool isNeighbourNotSelf = (currentPositionX != positionX || currentPositionY != positionY);
+                    if (isNeighbourNotSelf) { numberWallTiles += map[currentPositionX, currentPositionY]; }
                 }
                 else { numberWallTiles++; }
             } 

@@ -36,7 +36,7 @@ public class MapGenerator : MonoBehaviour
         switch (mode)
         {
             case (Mode.TextureMode):
-                mapDisplay.DrawTexture(TextureGenerator.GenerateTextrue(mapData)); 
+                mapDisplay.DrawTexture(TextureGenerator.GenerateTexture(mapData)); 
                 break;
 
             case (Mode.MeshMode):

@@ -96,12 +96,12 @@ public class PathFinding : MonoBehaviour
             nodePath.Add(currentNode);
             currentNode = currentNode.parent;
         }
-        Vector3[] waypoints = Simplyfy(nodePath);
+        Vector3[] waypoints = Simplify(nodePath);
         Array.Reverse(waypoints);
         return waypoints;
     }
 
-    private Vector3[] Simplyfy(List<Node> path)
+    private Vector3[] Simplify(List<Node> path)
     {
         List<Vector3> waypoints = new List<Vector3>();
         for (int i = 1; i < path.Count; i++)

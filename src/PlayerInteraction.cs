@@ -74,14 +74,14 @@ public class PlayerInteraction : MonoBehaviour
     private void PickUpPrimary(GameObject pickedItem)
     {
         if (primaryItem.hasWeapon) return;
-        float damageMultiplyer = Random.Range(1.0f, 1.5f);
-        float speedMultiplyer = Random.Range(1.0f, 1.5f);
+        float damageMultiplier = Random.Range(1.0f, 1.5f);
+        float speedMultiplier = Random.Range(1.0f, 1.5f);
         LevelManager.WeaponMultiplier(out float levelDamageMultiplier, out float levelSpeedMultiplier, out float levelProjectileMultiplier);
         PrimaryStats pickedItemStats = pickedItem.GetComponent<Item>().itemStats;
         primaryItem.hasWeapon = pickedItemStats.hasWeapon;
         primaryItem.itemName = pickedItemStats.itemName;
-        primaryItem.damage = pickedItemStats.damage * DataManager.Instance.PlayerData.damageMultiplier * damageMultiplyer * levelDamageMultiplier;
-        primaryItem.attackSpeed = pickedItemStats.attackSpeed * DataManager.Instance.PlayerData.attackSpeedMultiplier *  speedMultiplyer * levelSpeedMultiplier;
+        primaryItem.damage = pickedItemStats.damage * DataManager.Instance.PlayerData.damageMultiplier * damageMultiplier * levelDamageMultiplier;
+        primaryItem.attackSpeed = pickedItemStats.attackSpeed * DataManager.Instance.PlayerData.attackSpeedMultiplier *  speedMultiplier * levelSpeedMultiplier;
         primaryItem.projectileSpeed = pickedItemStats.projectileSpeed * levelProjectileMultiplier;
         Destroy(pickedItem);
 

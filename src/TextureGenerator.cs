@@ -3,7 +3,7 @@ using UnityEngine;
 public static class TextureGenerator
 {
     // One pixel a tile: wall tiles black, room tiles grey by their perlin value.
-    public static Texture2D GenerateTextrue(MapData mapData)
+    public static Texture2D GenerateTexture(MapData mapData)
     {
         int width = mapData.heightMap.GetLength(0);
         int height = mapData.heightMap.GetLength(1);
