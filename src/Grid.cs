@@ -22,7 +22,7 @@ public class Grid : MonoBehaviour
         ObjectSpawner.ObjectsSpawned -= GenerateGrid;
     }
 
-    private void GenerateGrid(MapData a){
+    private void GenerateGrid(MapData mapData){
         if (grid == null){
             StartCoroutine(CreateGrid());
         }

@@ -191,9 +191,9 @@ public class ObjectSpawner : MonoBehaviour
         for(int z = 1; z < grid.height-1; z++) {
             for(int x = 1; x < grid.width-1; x++) {
                 CheckNode node = grid.nodes[x, z];
-                bool isInSpawnRadius = Utils.Distance2D(node.position, PortalSpawner.entryPortal.position) > spaceAroundPortals 
+                bool isAwayFromPortals = Utils.Distance2D(node.position, PortalSpawner.entryPortal.position) > spaceAroundPortals 
                         && Utils.Distance2D(node.position, PortalSpawner.exitPortal.position) > spaceAroundPortals;
-                if (grid.CheckMatrix(x, z, positionMatrix) && isInSpawnRadius) {
+                if (grid.CheckMatrix(x, z, positionMatrix) && isAwayFromPortals) {
                     possibleSpawnPositions.Add(node);
                 }
             }
