@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class Grid : MonoBehaviour
@@ -82,9 +83,9 @@ public class Grid : MonoBehaviour
         return grid[xIndex, zIndex];
     }
 
-    public System.Collections.Generic.List<Node> GetNeighbours(Node centerNode)
+    public List<Node> GetNeighbours(Node centerNode)
     {
-        System.Collections.Generic.List<Node> neighbours = new System.Collections.Generic.List<Node>();
+        List<Node> neighbours = new List<Node>();
 
         for (int x = -1; x <= 1; x++)
         {

@@ -345,7 +345,7 @@ public static class HeightMapGenerator
         public Room(List<Tile> tiles)
         {
             this.tiles = tiles;
-            controlTile = tiles[(int)(tiles.Count / 2f)];
+            controlTile = tiles[tiles.Count / 2];
             size = tiles.Count;
         }
 

@@ -37,8 +37,7 @@ public class Stalactite : MonoBehaviour
         yield return new WaitForEndOfFrame();
         if (Physics.Raycast(new Ray(transform.position, Vector3.down), out var hit))
         {
-            Vector3 hitPoint = hit.point;
-            transform.position = hitPoint;
+            transform.position = hit.point;
         }
     }
 }
